@@ -10,8 +10,6 @@ using UnityEngine.UI;
 using TMPro;
 
 public static class Play {
-	const string Commands = "commands: key NAME | left X Y | right X Y | wait S";
-
 	public static void Main(string[] args) {
 		Application.isEditor = args.Contains("--editor");
 		Console.WriteLine(Build());
@@ -20,7 +18,7 @@ public static class Play {
 			Console.WriteLine(Run(line));
 	}
 
-	/// <summary>Builds the scene, runs its first frame and returns what the screen shows. Values left out are the scripts' and the engine's defaults.</summary>
+	// Builds the scene, runs its first frame and returns what the screen shows; values left out are the defaults.
 	public static string Build() {
 		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		Engine.Clear();
@@ -54,7 +52,7 @@ public static class Play {
 		var entity = chicken.AddComponent<Entity>();
 		entity.deathParticles = Prefab("Death Particles");
 		entity.audioSourcePrefab = sound;
-		entity.splashSound = new AudioClip { name = "Splash", length = 1f };
+		entity.splashSound = new AudioClip { length = 1f };
 		chicken.AddComponent<NavMeshAgent>();
 		chicken.AddComponent<Animator>();
 		var body = chicken.AddComponent<BoxCollider>();
@@ -105,7 +103,6 @@ public static class Play {
 		return Status();
 	}
 
-	/// <summary>Runs one typed command and returns what the screen then shows.</summary>
 	public static string Run(string command) {
 		switch (command.Split(' ', StringSplitOptions.RemoveEmptyEntries)) {
 			case ["key", var name] when Enum.TryParse(name, out KeyCode key):
@@ -121,7 +118,7 @@ public static class Play {
 				Step((int)Math.Round(seconds / 0.02f));
 				break;
 			default:
-				return Commands;
+				return "commands: key NAME | left X Y | right X Y | wait S";
 		}
 		return Application.quit ? "quit" : Status();
 	}
@@ -154,7 +151,7 @@ public static class Play {
 		return child;
 	}
 
-	/// <summary>A prefab is kept out of the scene, so it never runs itself.</summary>
+	// Kept out of the scene, a prefab never runs.
 	static GameObject Prefab(string name) {
 		var prefab = new GameObject(name);
 		Engine.scene.Remove(prefab);

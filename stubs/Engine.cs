@@ -1,4 +1,4 @@
-// A plain stand-in for the Unity engine: scene objects, components and the frame loop that the scripts call.
+// A plain stand-in for the Unity engine: just what the scripts call, with straight-line navigation and box physics (rotation ignored).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -108,7 +108,7 @@ namespace UnityEngine {
 		public Vector2 anchorMin, anchorMax;
 	}
 
-	/// <summary>The host's side of the engine: the scene and one call a frame.</summary>
+	// The host's side: the scene and one call a frame.
 	public static class Engine {
 		public static List<GameObject> scene = new List<GameObject>();
 		internal static List<(MonoBehaviour b, string method, float t)> invokes = new();
@@ -119,7 +119,6 @@ namespace UnityEngine {
 			scene.Clear();
 			invokes.Clear();
 			kills.Clear();
-			Time.time = 0f;
 			Application.quit = false;
 		}
 
@@ -156,7 +155,7 @@ namespace UnityEngine {
 			Send(b, "Awake");
 		}
 
-		/// <summary>Calls a script's message by name, as the engine does: Awake, Update, OnTriggerEnter, an Invoke.</summary>
+		// Calls a script's message, or what Invoke named, by name.
 		internal static void Send(Component c, string method, params object[] args) =>
 			c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
 				.FirstOrDefault(m => m.Name == method && m.GetParameters().Length == args.Length)?.Invoke(c, args);
@@ -166,9 +165,8 @@ namespace UnityEngine {
 		public static float deltaTime, time;
 	}
 
-	public enum KeyCode { None, Space, Return, Escape, A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z }
+	public enum KeyCode { None, Space, Escape, R }
 
-	/// <summary>Set by the host for one frame.</summary>
 	public static class Input {
 		public static HashSet<KeyCode> keys = new();
 		public static HashSet<int> buttons = new();
@@ -187,7 +185,7 @@ namespace UnityEngine {
 		public static void LogWarning(object message) => Console.Error.WriteLine(message);
 	}
 
-	/// <summary>Looks straight down, orthographic: screen x runs along world x, screen y along world z.</summary>
+	// Orthographic, looking straight down: screen x runs along world x, screen y along world z.
 	public class Camera : Behaviour {
 		public float orthographicSize = 5f;
 		public int pixelWidth = 800, pixelHeight = 600;
@@ -235,6 +233,183 @@ namespace UnityEngine {
 
 	public class RequireComponent : Attribute {
 		public RequireComponent(Type requiredComponent) { }
+	}
+
+	public struct Vector2 {
+		public float x, y;
+		public Vector2(float x, float y) { this.x = x; this.y = y; }
+		public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
+	}
+
+	public struct Vector3 {
+		public float x, y, z;
+		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
+		public static readonly Vector3 zero, up = new(0f, 1f, 0f), down = new(0f, -1f, 0f), forward = new(0f, 0f, 1f), back = new(0f, 0f, -1f), left = new(-1f, 0f, 0f);
+		public float this[int axis] => axis == 0 ? x : axis == 1 ? y : z;
+		public float magnitude => MathF.Sqrt(Dot(this, this));
+		public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
+		public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
+		public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
+		public static bool operator ==(Vector3 a, Vector3 b) => a.x == b.x && a.y == b.y && a.z == b.z;
+		public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
+		public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
+	}
+
+	public struct Quaternion {
+		public static Quaternion identity;
+	}
+
+	public struct Color {
+		public float r, g, b;
+		public Color(float r, float g, float b) { this.r = r; this.g = g; this.b = b; }
+		public static Color white => new Color(1f, 1f, 1f);
+		public static Color red => new Color(1f, 0f, 0f);
+		public static Color Lerp(Color a, Color b, float t) {
+			t = Mathf.Clamp01(t);
+			return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t);
+		}
+	}
+
+	public static class Mathf {
+		public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
+		public static float Clamp01(float value) => Clamp(value, 0f, 1f);
+		public static int Abs(int value) => Math.Abs(value);
+		public static float Abs(float f) => Math.Abs(f);
+		public static float Sin(float f) => MathF.Sin(f);
+		public static int RoundToInt(float f) => (int)Math.Round(f);
+	}
+
+	public static class Random {
+		static System.Random random = new System.Random();
+		public static void InitState(int seed) => random = new System.Random(seed);
+		public static float Range(float minInclusive, float maxInclusive) => minInclusive + (float)random.NextDouble() * (maxInclusive - minInclusive);
+		public static int Range(int minInclusive, int maxExclusive) => minInclusive < maxExclusive ? random.Next(minInclusive, maxExclusive) : minInclusive;
+		public static Vector2 insideUnitCircle {
+			get {
+				float angle = Range(0f, 2f * MathF.PI), radius = MathF.Sqrt(Range(0f, 1f));
+				return new Vector2(radius * MathF.Cos(angle), radius * MathF.Sin(angle));
+			}
+		}
+	}
+
+	public class AnimationCurve {
+		Func<float, float> curve;
+		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) =>
+			new AnimationCurve { curve = time => valueStart + (valueEnd - valueStart) * Mathf.Clamp01((time - timeStart) / (timeEnd - timeStart)) };
+		public float Evaluate(float time) => curve(time);
+	}
+
+	public struct Ray {
+		public Vector3 origin, direction;
+		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction; }
+		public Vector3 GetPoint(float distance) => origin + direction * distance;
+	}
+
+	public struct Plane {
+		public Vector3 normal;
+		public float distance;
+		public Plane(Vector3 inNormal, float d) { normal = inNormal; distance = d; }
+		public bool Raycast(Ray ray, out float enter) {
+			float along = Vector3.Dot(ray.direction, normal);
+			enter = along == 0f ? 0f : (-Vector3.Dot(ray.origin, normal) - distance) / along;
+			return enter > 0f;
+		}
+	}
+
+	public class Rigidbody : Component {
+		internal float fallSpeed;
+		public void MovePosition(Vector3 position) => transform.position = position;
+	}
+
+	public class Collider : Component {
+		public bool isTrigger;
+	}
+
+	public class BoxCollider : Collider {
+		public Vector3 size = new Vector3(1f, 1f, 1f);
+	}
+
+	public class Collision { }
+
+	public struct RaycastHit {
+		public Vector3 point;
+	}
+
+	public static class Physics {
+		static HashSet<(BoxCollider, BoxCollider)> contacts = new();
+
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo) {
+			hitInfo = default;
+			float nearest = float.MaxValue;
+			foreach (var box in Engine.All<BoxCollider>()) {
+				float enter = 0f, exit = nearest;
+				for (int i = 0; i < 3; i++) {
+					float offset = ray.origin[i] - box.transform.position[i], half = box.size[i] / 2f;
+					float near = (-half - offset) / ray.direction[i], far = (half - offset) / ray.direction[i];
+					enter = Math.Max(enter, Math.Min(near, far));
+					exit = Math.Min(exit, Math.Max(near, far));
+				}
+				if (enter <= exit) {
+					nearest = enter;
+					hitInfo.point = ray.GetPoint(enter);
+				}
+			}
+			return nearest < float.MaxValue;
+		}
+
+		internal static void Step() {
+			Engine.All<AI.NavMeshAgent>().ForEach(a => a.Step());
+			foreach (var body in Engine.All<Rigidbody>()) {
+				body.fallSpeed += 9.81f * Time.deltaTime;
+				body.transform.position.y -= body.fallSpeed * Time.deltaTime;
+			}
+			var boxes = Engine.All<BoxCollider>();
+			var touching = new HashSet<(BoxCollider, BoxCollider)>();
+			foreach (var a in boxes)
+				foreach (var b in boxes.Skip(boxes.IndexOf(a) + 1)) {
+					Rigidbody bodyA = a.GetComponent<Rigidbody>(), bodyB = b.GetComponent<Rigidbody>();
+					if ((bodyA ?? bodyB) == null || Enumerable.Range(0, 3).Any(i => Math.Abs(a.transform.position[i] - b.transform.position[i]) > (a.size[i] + b.size[i]) / 2f))
+						continue;
+					touching.Add((a, b));
+					bool trigger = a.isTrigger || b.isTrigger;
+					if (!contacts.Contains((a, b))) {
+						Tell(a, trigger ? b : new Collision());
+						Tell(b, trigger ? a : new Collision());
+					}
+					if (!trigger && bodyA == null)
+						Land(b, a);
+					if (!trigger && bodyB == null)
+						Land(a, b);
+				}
+			contacts = touching;
+		}
+
+		static void Tell(BoxCollider box, object other) {
+			foreach (var b in box.gameObject.components.OfType<MonoBehaviour>().ToList())
+				Engine.Send(b, other is Collision ? "OnCollisionEnter" : "OnTriggerEnter", other);
+		}
+
+		static void Land(BoxCollider box, BoxCollider ground) {
+			box.GetComponent<Rigidbody>().fallSpeed = 0f;
+			box.transform.position.y = ground.transform.position.y + (ground.size.y + box.size.y) / 2f;
+		}
+	}
+}
+
+namespace UnityEngine.AI {
+	public class NavMeshAgent : Behaviour {
+		public float speed = 3.5f;
+		public Vector3 velocity;
+		Vector3? target;
+		public Vector3 destination { get => target ?? transform.position; set => target = value; }
+		public float remainingDistance => Way().magnitude;
+		Vector3 Way() => new Vector3(destination.x - transform.position.x, 0f, destination.z - transform.position.z);
+
+		internal void Step() {
+			var step = Way() * Math.Min(1f, speed * Time.deltaTime / Way().magnitude);
+			transform.position += step;
+			velocity = step * (1f / Time.deltaTime);
+		}
 	}
 }
 
