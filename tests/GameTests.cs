@@ -66,7 +66,8 @@ public class GameTests {
 	public void BreedingAddsAChickenEverySpawnTimeUpToTheMaximum() {
 		Build();
 		Play.Run("key Space");
-		while (Flock.agents.Count == 25)
+		Game.enableSpawning = false;
+		for (int frame = 0; frame < 200 && Flock.agents.Count == 25; frame++)
 			Play.Run("wait 0.02");
 		Assert.InRange(Game.elapsedTime, 2.95f, 3.05f);
 		Assert.Contains(Flock.agents.Take(25), a => a.transform.position == Flock.agents[25].transform.position);
