@@ -406,7 +406,8 @@ namespace UnityEngine.AI {
 		Vector3 Way() => new Vector3(destination.x - transform.position.x, 0f, destination.z - transform.position.z);
 
 		internal void Step() {
-			var step = Way() * Math.Min(1f, speed * Time.deltaTime / Way().magnitude);
+			var way = Way();
+			var step = way * Math.Min(1f, speed * Time.deltaTime / way.magnitude);
 			transform.position += step;
 			velocity = step * (1f / Time.deltaTime);
 		}
