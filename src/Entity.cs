@@ -67,7 +67,6 @@ public class Entity : MonoBehaviour {
 
 	void OnTriggerEnter(Collider other) {
 		if (other.tag == "Saw Blade") {
-			PlayDeathSound ();
 			EntityController.instance.KillEntity (this);
 		}
 	}

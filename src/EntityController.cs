@@ -38,7 +38,7 @@ public class EntityController : MonoBehaviour {
 			// Every spawnTime seconds of play, one chicken is added at a random existing chicken's
 			// position, up to maxEntityCount.
 			if (t >= spawnTime) {
-				if (agents.Count < maxEntityCount) {
+				if (agents.Count > 0 && agents.Count < maxEntityCount) {
 					SpawnEntity (agents [Random.Range (0, agents.Count)].transform.position);
 				}
 				t = 0f;

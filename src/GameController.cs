@@ -165,6 +165,7 @@ public class GameController : MonoBehaviour {
 		// list and a shortfall is spawned within radius 3.
 		int remainder = entityStartCount - EntityController.instance.agents.Count;
 		elapsedTime = 0f;
+		deathsPerSecond = 0;
 
 		if (remainder < 0) {
 			// Descending indices stay valid while KillEntity removes each one. The state is still

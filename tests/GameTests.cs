@@ -157,7 +157,7 @@ public class GameTests {
 		Assert.Equal(0.52f, Game.elapsedTime, 2);
 		Assert.Equal(1, Count("Death Particles"));
 		Assert.All(Engine.scene.Where(g => g.name == "Sound"), g => Assert.InRange(g.GetComponent<AudioSource>().pitch, 1f, 2f));
-		Assert.NotEqual(0, Count("Sound"));
+		Assert.Equal(1, Count("Sound"));
 		Play.Run("wait 1.1");
 		Assert.Equal(0, Count("Sound"));
 	}
@@ -200,7 +200,6 @@ public class GameTests {
 		Play.Run("key Space");
 		Play.Run("wait 1");
 		Kill(15);
-		Play.Run("wait 1.1");
 		Assert.Contains("state=GameOver", Play.Run("key Space"));
 		Game.entityStartCount = 5;
 		var survivors = Flock.agents.Skip(5).ToList();
