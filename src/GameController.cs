@@ -202,19 +202,19 @@ public class GameController : MonoBehaviour {
 		// of 0.5 this is 4, giving 1–4 blades. When it is 0, Range(1, 1) still yields 1.
 		int spawnAmount = Mathf.RoundToInt ((spawnPoints.Count - 2) * difficultyCurve.Evaluate(Mathf.Clamp(difficulty, 0f, 1f)));
 		int amount = Random.Range (1, spawnAmount + 1);
-		List<int> indeces = new List<int> ();
+		List<int> indices = new List<int> ();
 
 		for (int i = 0; i < spawnPoints.Count; i++)
-			indeces.Add (i);
+			indices.Add (i);
 
 		for (int i = 0; i < amount; i++) {
-			int rand = Random.Range (0, indeces.Count);
-			spawnPoints [indeces [rand]].SpawnSawBlade (2f);
+			int rand = Random.Range (0, indices.Count);
+			spawnPoints [indices [rand]].SpawnSawBlade (2f);
 			// The sign lasts 2.5 s, longer than the 2 s spawn delay, so it is still shown when the
 			// blade appears.
-			spawnPoints [indeces [rand]].ShowWarningSign (2.5f);
+			spawnPoints [indices [rand]].ShowWarningSign (2.5f);
 			// Removing each used index keeps every blade in a wave at a distinct spawn point.
-			indeces.RemoveAt (rand);
+			indices.RemoveAt (rand);
 		}
 	}
 }
