@@ -108,10 +108,10 @@ public class GameController : MonoBehaviour {
 
 		// Every bar eases toward the fraction at 5× the gap per second, measured from the first
 		// bar's fill.
-		float amp = mortalityFraction - mortalityRateBars [0].fillAmount;
+		float gap = mortalityFraction - mortalityRateBars [0].fillAmount;
 
 		for (int i = 0; i < mortalityRateBars.Length; i++) {
-			mortalityRateBars [i].fillAmount += amp * Time.deltaTime * 5f;
+			mortalityRateBars [i].fillAmount += gap * Time.deltaTime * 5f;
 		}
 
 		if (mortalityFraction >= 1f) {
