@@ -29,7 +29,7 @@ public class Entity : MonoBehaviour {
 			allowRandomMovemnt = true;
 		}
 
-		// t counts idle seconds. After a random idleTime in [idleTimeMin, idleTimeMax) the entity
+		// t counts seconds. After a random idleTime in [idleTimeMin, idleTimeMax) the entity
 		// wanders only if no player order is pending, and the timer restarts either way.
 		if (t >= idleTime) {
 			if (allowRandomMovemnt) 
@@ -49,8 +49,7 @@ public class Entity : MonoBehaviour {
 			animator.SetBool ("Idle", false);
 			isMoving = true;
 			allowRandomMovemnt = false;
-			// Each order restarts the idle timer, so no wander can start until a fresh idle
-			// interval after arrival.
+			// Each order restarts the idle timer, which runs on while the entity walks.
 			t = 0f;
 			idleTime = Random.Range (idleTimeMin, idleTimeMax);
 		}
